@@ -47,6 +47,8 @@ namespace System.Runtime.CompilerServices
     internal sealed partial class NullableAttribute : Attribute
 #pragma warning restore CS0436
     {
+        public readonly byte[] NullableFlags;
+
         public NullableAttribute(byte x)
         {
             // A single byte is wrapped as a one-element array so readers always get NullableFlags
@@ -84,6 +86,8 @@ namespace System.Runtime.CompilerServices
     internal sealed partial class NullableContextAttribute : Attribute
 #pragma warning restore CS0436
     {
+        public readonly byte Flag;
+
         /// <summary>
         /// Stores one byte as the nullable context for members declared inside the annotated type
         /// or method; those members then need no NullableAttribute of their own when they match
@@ -117,11 +121,21 @@ namespace System.Runtime.CompilerServices
     internal sealed partial class NativeIntegerAttribute : Attribute
 #pragma warning restore CS0436
     {
+        public readonly bool[] TransformFlags;
+
         public NativeIntegerAttribute()
         {
             // A single true marks the annotated type as native-sized; the array shape matches how
             // NullableFlags is stored.
             TransformFlags = new[] { true };
+        }
+
+        /// <summary>
+        /// Takes one flag per part of a constructed type, in order, as NullableFlags does.
+        /// </summary>
+        public NativeIntegerAttribute(bool[] x)
+        {
+            TransformFlags = x;
         }
     }
 }

@@ -70,8 +70,8 @@ namespace OcctAutoUpdate
             var deleted = false;
             var retry = 0;
 
-            // Up to 30 attempts 100 ms apart, while the file stays locked.
-            while (deleted == false && retry < 30)
+            // Up to retryCount attempts 100 ms apart, while the file stays locked.
+            while (deleted == false && retry < retryCount)
             {
                 try
                 {
