@@ -36,7 +36,7 @@ public class UpdaterTests
             held.Set();
             release.Wait();
             if (!abandon) mutex.ReleaseMutex();
-        }).Start();
+        }) { IsBackground = true }.Start();
         held.Wait();
     }
 
