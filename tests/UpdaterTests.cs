@@ -30,8 +30,8 @@ public class UpdaterTests
         var held = new ManualResetEventSlim();
         new Thread(() =>
         {
-            var mutex = new Mutex(false, "OCCTSingleInstanceMutex");
-            // An updater that ended holding the mutex leaves it abandoned; the wait still takes it.
+            using var mutex = new Mutex(false, "OCCTSingleInstanceMutex");
+            // A case that failed may leave it abandoned; the wait still takes it.
             try { mutex.WaitOne(); } catch (AbandonedMutexException) { }
             held.Set();
             release.Wait();
@@ -83,6 +83,27 @@ public class UpdaterTests
         release.Set();
         Assert.InRange(clock.Elapsed.TotalSeconds, 9, 15);
         AssertUntouched(updater);
+    }
+
+    // The new build plays an instance that starts while the updater is still there: it pauses the updater, its
+    // parent, for a second, and the test then looks for the mutex as that instance would.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void NewBuildFindsTheMutexFree(bool abandoned)
+    {
+        File.WriteAllText(Download, "#!/bin/sh\nkill -STOP $PPID\necho paused\nsleep 1\nkill -CONT $PPID\n");
+        var release = new ManualResetEventSlim();
+        if (abandoned) Hold(release, true);
+        var updater = Start(Old, Download);
+        Thread.Sleep(abandoned ? 1500 : 0);
+        release.Set();
+        Assert.Equal("paused", updater.StandardOutput.ReadLine());
+        using var mutex = new Mutex(false, "OCCTSingleInstanceMutex");
+        var free = mutex.WaitOne(TimeSpan.Zero);
+        if (free) mutex.ReleaseMutex();
+        updater.WaitForExit();
+        Assert.True(free);
     }
 
     [Theory]

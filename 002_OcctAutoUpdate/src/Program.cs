@@ -8,7 +8,7 @@ namespace OcctAutoUpdate
 {
     class Program
     {
-        static Mutex Singleton = new Mutex(true, "OCCTSingleInstanceMutex");
+        static Mutex Singleton = new Mutex(false, "OCCTSingleInstanceMutex");
 
         static void Main(string[] args)
         {
@@ -98,8 +98,9 @@ namespace OcctAutoUpdate
             }
             catch (AbandonedMutexException)
             {
-                // The previous owner ended without releasing the mutex, so it is opened again and
-                // checked once more.
+                // The previous owner ended without releasing the mutex; the wait took it all the same, so
+                // it is let go, opened again and checked once more.
+                Singleton.ReleaseMutex();
                 Singleton = new Mutex(true, "OCCTSingleInstanceMutex");
                 return !Singleton.WaitOne(TimeSpan.Zero, true);
             }
