@@ -49,20 +49,20 @@ namespace System.Runtime.CompilerServices
     {
         public readonly byte[] NullableFlags;
 
-        public NullableAttribute(byte x)
+        public NullableAttribute(byte flag)
         {
             // A single byte is wrapped as a one-element array so readers always get NullableFlags
             // as an array, whether one flag covers the whole type or there is one flag per part.
-            NullableFlags = new[] { x };
+            NullableFlags = new[] { flag };
         }
 
         /// <summary>
         /// Takes one flag per part of a constructed type, in order, e.g. a generic type with one
         /// type argument gives two entries: the outer type, then its argument.
         /// </summary>
-        public NullableAttribute(byte[] x)
+        public NullableAttribute(byte[] flags)
         {
-            NullableFlags = x;
+            NullableFlags = flags;
         }
     }
 
@@ -93,9 +93,9 @@ namespace System.Runtime.CompilerServices
         /// or method; those members then need no NullableAttribute of their own when they match
         /// this context.
         /// </summary>
-        public NullableContextAttribute(byte x)
+        public NullableContextAttribute(byte flag)
         {
-            Flag = x;
+            Flag = flag;
         }
     }
     
@@ -133,9 +133,9 @@ namespace System.Runtime.CompilerServices
         /// <summary>
         /// Takes one flag per part of a constructed type, in order, as NullableFlags does.
         /// </summary>
-        public NativeIntegerAttribute(bool[] x)
+        public NativeIntegerAttribute(bool[] flags)
         {
-            TransformFlags = x;
+            TransformFlags = flags;
         }
     }
 }
