@@ -31,7 +31,7 @@ namespace OcctAutoUpdate
 
             var exePath = Path.GetDirectoryName(exe);
             // The update always lands as OCCT.exe beside the old file.
-            var tempExe = Path.Combine(exePath, "OCCT.exe");
+            var targetExe = Path.Combine(exePath, "OCCT.exe");
 
             var retryCount = 0;
 
@@ -53,7 +53,7 @@ namespace OcctAutoUpdate
             }
 
             //copy new exe to target path
-            File.Copy(newExe, tempExe, true);
+            File.Copy(newExe, targetExe, true);
 
             //delete downloaded new exe
             TryDelete(newExe, 10);
@@ -62,7 +62,7 @@ namespace OcctAutoUpdate
             Singleton.ReleaseMutex();
 
             //run new exe
-            Process.Start(tempExe);
+            Process.Start(targetExe);
         }
 
         private static bool TryDelete(string file, int retryCount)
